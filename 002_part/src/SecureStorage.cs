@@ -6,6 +6,7 @@ using System.Security.Cryptography;
 using System.Windows.Forms;
 using System.Threading;
 using global::Ixnerix.Shared.Licensing;
+using Ixnerix.Cryptography;
 
 	internal sealed class SecureStorage
 	{
