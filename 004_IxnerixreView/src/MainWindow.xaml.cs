@@ -286,7 +286,7 @@ namespace Ixnerix.reView
 				if (Settings.RecentFiles.Count == 0)
 					Settings.RecentFiles.Add(message);
 				else
-					Settings.RecentFiles.Insert(Settings.RecentFiles.Count - 1, message);
+					Settings.RecentFiles.Insert(Settings.RecentFiles.Count, message);
 
 				n++;
 
