@@ -1,4 +1,5 @@
 using Ixnerix.Cryptography;
+using Ixnerix.Shared.Licensing;
 using Xunit;
 
 namespace Ixnerix.Tests
@@ -32,6 +33,29 @@ namespace Ixnerix.Tests
 			SecureStorage.DeleteSecureFile(FileName);
 
 			Assert.Equal(string.Empty, SecureStorage.ReadSecureFile(FileName));
+		}
+	}
+
+	public class LicenseFileTests
+	{
+		private const string Program = "Ixnerix.Tests";
+
+		[Fact]
+		public void ALicenseFileThatIsNotThisMachinesIsNotGenuine()
+		{
+			try
+			{
+				Assert.False(LicenseFile.Exists(Program));
+
+				SecureStorage.WriteSecureFile(Program + ".license", "copied from another computer");
+
+				Assert.True(LicenseFile.Exists(Program));
+				Assert.False(LicenseFile.IsGenuine(Program));
+			}
+			finally
+			{
+				SecureStorage.DeleteSecureFile(Program + ".license");
+			}
 		}
 	}
 

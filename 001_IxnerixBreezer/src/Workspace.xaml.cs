@@ -246,6 +246,11 @@ namespace Ixnerix.Breezer
 
             leftGrip.MouseDown += OnDockingGripResize;
             rightGrip.MouseDown += OnDockingGripResize;
+            leftGrip.MouseMove += DisplayResizeCursor;
+            rightGrip.MouseMove += DisplayResizeCursor;
+            PreviewMouseMove += ResetCursor;
+            leftGrip.DockRequested += grips_DockRequested;
+            rightGrip.DockRequested += grips_DockRequested;
         }
 
         private void infoBarHideTimer_Tick(object sender, EventArgs e)
@@ -615,7 +620,7 @@ namespace Ixnerix.Breezer
         /// </summary>
         protected override void OnClosing(CancelEventArgs e)
         {
-            if (!Settings.IsFirstRun)
+            if (!Settings.FirstRun)
             {
                 UpdateWindow.CheckForUpdates();
             }

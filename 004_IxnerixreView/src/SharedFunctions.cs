@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Windows;
 using Ixnerix.reView;
+using Ixnerix.Shared.Licensing;
 using Microsoft.Win32;
 
 namespace Ixnerix.Shared
@@ -18,13 +19,9 @@ namespace Ixnerix.Shared
 	{
 		#region Private field/s
 
-		/// <summary>Licence data of reView in SecureStorage's store.</summary>
-		private const string LicenseFileName = "reView.license";
 		/// <summary>Date of the first licence check, from which the trial is counted.</summary>
 		private const string TrialFileName = "reView.trial";
 		private const int TrialDays = 15;
-		/// <summary>Product part of the machine key; long enough for BuildProductKey's 25 letters.</summary>
-		private const string ProductKeySeed = "IxnerixreViewDesktopEdition";
 
 		private static LicenseStatus? licenseStatus;
 		private static readonly Regex emailPattern = new Regex(@"^[^@\s;,<>]+@[^@\s;,<>]+\.[A-Za-z]{2,}$");
@@ -52,10 +49,9 @@ namespace Ixnerix.Shared
 			{
 				licenseStatus = LicenseStatus.BetaExpired;
 			}
-			else if (SecureStorage.FileExists(LicenseFileName))
+			else if (LicenseFile.Exists("reView"))
 			{
-				string genuine = SecureStorage.EncryptText(HardwareIdentifier.BuildProductKey(Environment.MachineName + ProductKeySeed), "reView");
-				licenseStatus = SecureStorage.ReadSecureFile(LicenseFileName) == genuine ? LicenseStatus.Licensed : LicenseStatus.NotGenuine;
+				licenseStatus = LicenseFile.IsGenuine("reView") ? LicenseStatus.Licensed : LicenseStatus.NotGenuine;
 			}
 			else
 			{

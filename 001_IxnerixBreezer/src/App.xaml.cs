@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Threading;
+using Ixnerix.Shared;
+
+namespace Ixnerix.Breezer
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+        /// <summary>
+        /// The services exist before the Workspace, the first window and so the main window, loads.
+        /// </summary>
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            Engine.Initialize();
+        }
+
+        /// <summary>
+        /// Writes the error report that the licence error promises, tells the user where it is and
+        /// ends the program.
+        /// </summary>
+        private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
+        {
+            string report = ErrorReport.Write("Breezer", e.Exception);
+            MessageBox.Show("Breezer has stopped because of an error. A report has been written to:\r\n" + report + "\r\nPlease send it to Ixnerix Software support.",
+                "Breezer", MessageBoxButton.OK, MessageBoxImage.Error);
+
+            e.Handled = true;
+            Shutdown(-1);
+        }
+    }
+}
