@@ -20,6 +20,7 @@ namespace Ixnerix.Breezer
         private IWavePlayer output;
         private WaveStream reader;
         private DispatcherTimer positionTimer;
+        private bool stopRequested;
 
         #endregion
 
@@ -125,6 +126,8 @@ namespace Ixnerix.Breezer
             if (output == null)
                 return;
 
+            // The output tells its own stop later; it is not the end of the file.
+            stopRequested = IsPlaying;
             output.Stop();
             reader.Position = 0;
             OnStopped(fromUI);
@@ -166,13 +169,18 @@ namespace Ixnerix.Breezer
         }
 
         /// <summary>
-        /// Only the end of the file counts here: Stop has already told the handlers, and rewound,
-        /// when the user or the program stopped.
+        /// Only the end of the file counts here: Stop has already told the handlers when the user
+        /// or the program stopped.
         /// </summary>
         private void output_PlaybackStopped(object sender, StoppedEventArgs e)
         {
-            if (sender != output || reader.Position < reader.Length)
+            if (sender != output)
                 return;
+            if (stopRequested)
+            {
+                stopRequested = false;
+                return;
+            }
 
             if (Loop)
             {

@@ -1177,12 +1177,10 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 		public void MoveNext() {
-			// When the index is on the last item, wrapping to 0 means the loop's increment makes
-			// index 1 play next, not index 0.
+			// The batch loop moves one on when playback stops, so the index stays; on the last
+			// item it goes to -1, and the loop's increment wraps to index 0.
 			if ((CurrentFileIndex + 1) == batchPlayerFileList.Count) {
-				CurrentFileIndex = 0;
-			} else {
-				CurrentFileIndex += 1;
+				CurrentFileIndex = -1;
 			}
 			// Stopping playback raises PlaybackStopped, which releases the batch loop so it
 			// advances to the index set here.
@@ -1190,10 +1188,10 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 		public void MovePrevinous() {
-			// From index 0 this jumps to the last item, and the loop's increment then takes the
-			// index past the end, which ends the batch.
+			// From index 0 this goes to the one before the last item, and the loop's increment
+			// then plays the last one.
 			if ((CurrentFileIndex - 1) < 0) {
-				CurrentFileIndex = batchPlayerFileList.Count - 1;
+				CurrentFileIndex = batchPlayerFileList.Count - 2;
 			} else {
 				// Subtracts two because the batch loop increments the index after playback stops,
 				// so the net move is one file back. Example: from index 3, this sets 1, the loop
