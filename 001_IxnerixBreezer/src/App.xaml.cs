@@ -18,14 +18,11 @@ namespace Ixnerix.Breezer
         }
 
         /// <summary>
-        /// Writes the error report that the licence error promises, tells the user where it is and
-        /// ends the program.
+        /// Writes the error report that the licence error promises, and ends the program.
         /// </summary>
         private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
         {
-            string report = ErrorReport.Write("Breezer", e.Exception);
-            MessageBox.Show("Breezer has stopped because of an error. A report has been written to:\r\n" + report + "\r\nPlease send it to Ixnerix Software support.",
-                "Breezer", MessageBoxButton.OK, MessageBoxImage.Error);
+            ErrorReport.Write("Breezer", e.Exception);
 
             e.Handled = true;
             Shutdown(-1);

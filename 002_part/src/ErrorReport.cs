@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Windows;
 
 namespace Ixnerix.Shared
 {
@@ -11,9 +12,9 @@ namespace Ixnerix.Shared
 	internal static class ErrorReport
 	{
 		/// <summary>
-		/// Writes the report into the user's documents folder and returns its path.
+		/// Writes the report into the user's documents folder and tells the user where it is.
 		/// </summary>
-		internal static string Write(string program, Exception exception)
+		internal static void Write(string program, Exception exception)
 		{
 			string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
 				string.Format("{0} error report {1:yyyyMMdd-HHmmss}.txt", program, DateTime.Now));
@@ -21,7 +22,9 @@ namespace Ixnerix.Shared
 			File.WriteAllText(path, string.Format("{0} {1}\r\nDate: {2:s}\r\nOS: {3}\r\nCLR: {4}\r\n\r\n{5}",
 				program, Assembly.GetEntryAssembly() == null ? string.Empty : Assembly.GetEntryAssembly().GetName().Version.ToString(),
 				DateTime.Now, Environment.OSVersion, Environment.Version, exception));
-			return path;
+
+			MessageBox.Show(program + " has stopped because of an error. A report has been written to:\r\n" + path + "\r\nPlease send it to Ixnerix Software support.",
+				program, MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 	}
 }

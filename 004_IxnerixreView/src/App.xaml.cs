@@ -30,14 +30,11 @@ namespace Ixnerix.reView
 		}
 
 		/// <summary>
-		/// Writes the error report that the licence error promises, tells the user where it is and
-		/// ends the program.
+		/// Writes the error report that the licence error promises, and ends the program.
 		/// </summary>
 		private void Application_DispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)
 		{
-			string report = ErrorReport.Write("reView", e.Exception);
-			MessageBox.Show("reView has stopped because of an error. A report has been written to:\r\n" + report + "\r\nPlease send it to Ixnerix Software support.",
-				"reView", MessageBoxButton.OK, MessageBoxImage.Error);
+			ErrorReport.Write("reView", e.Exception);
 
 			e.Handled = true;
 			Shutdown(-1);
