@@ -216,6 +216,8 @@ namespace Ixnerix.Breezer
                 output.Dispose();
                 output = null;
             }
+            // The detached output's own stop never arrives, so the next output starts with none pending.
+            stopRequested = false;
             if (reader != null)
             {
                 reader.Dispose();

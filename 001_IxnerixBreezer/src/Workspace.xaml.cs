@@ -830,6 +830,9 @@ namespace Ixnerix.Breezer
 
             if (AutoHide)
             {
+                // Docked right, the window opens leftwards from the screen's edge.
+                if (dockedEdge == ABEdge.RIGHT)
+                    Left -= Ixnerix.Breezer.Services.ServiceBase.Settings.DockedWindowWidth - Width;
                 Width = Ixnerix.Breezer.Services.ServiceBase.Settings.DockedWindowWidth;
             }
         }
@@ -841,6 +844,8 @@ namespace Ixnerix.Breezer
 
             if (AutoHide)
             {
+                if (dockedEdge == ABEdge.RIGHT)
+                    Left += Width - 8;
                 Width = 8;
                 contentGrid.Visibility = Visibility.Collapsed;
             }
@@ -1010,7 +1015,7 @@ namespace Ixnerix.Breezer
                 if (SharedFunctions.GetLicenseStatus() == LicenseStates.BetaExpired)
                 {
                     if (MessageBox.Show("The beta program for Breezer has ended. Do you want to go to the Ixnerix's web site to download the final version of Breezer?",
-                        Ixnerix.Breezer.Properties.Settings.Default.ProductName) == MessageBoxResult.Yes)
+                        Ixnerix.Breezer.Properties.Settings.Default.ProductName, MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                     {
                         Process.Start(Ixnerix.Breezer.Properties.Settings.Default.BetaExpirationUri);
                     }

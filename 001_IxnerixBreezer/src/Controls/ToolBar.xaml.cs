@@ -43,7 +43,9 @@ namespace Ixnerix.Breezer.Controls
             if (!toolBar.searchBox.IsKeyboardFocused)
             {
                 toolBar.searchBox.Focus();
-                toolBar.searchBox.CaretIndex = toolBar.searchBox.Text.Length;
+                // The binding writes the new text into the box after this callback, so the caret
+                // goes after the text once that is done.
+                toolBar.Dispatcher.BeginInvoke(new Action(delegate { toolBar.searchBox.CaretIndex = toolBar.searchBox.Text.Length; }));
             }
         }
 

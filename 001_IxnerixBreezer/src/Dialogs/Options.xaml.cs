@@ -22,7 +22,6 @@ namespace Ixnerix.Breezer.Dialogs
             deepScan.IsChecked = Settings.DeepScanEnabled;
             startSearchOnKeyDown.IsChecked = Settings.StartSearchOnKeyDown;
             restoreViewOnSearchCancelled.IsChecked = Settings.RestorePrevinousViewOnSearchCancelled;
-            liveSync.IsChecked = Settings.EnableLiveSync;
             showLayeredPlayer.IsChecked = Settings.ShowLayeredPlayerOnStartup;
             glassWindow.IsChecked = Settings.EnableGlassWindow;
             undockingDelay.Text = Settings.UndockingDelayOnMouseOverGrip.ToString();
@@ -51,7 +50,6 @@ namespace Ixnerix.Breezer.Dialogs
             Settings.DeepScanEnabled = deepScan.IsChecked == true;
             Settings.StartSearchOnKeyDown = startSearchOnKeyDown.IsChecked == true;
             Settings.RestorePrevinousViewOnSearchCancelled = restoreViewOnSearchCancelled.IsChecked == true;
-            Settings.EnableLiveSync = liveSync.IsChecked == true;
             Settings.ShowLayeredPlayerOnStartup = showLayeredPlayer.IsChecked == true;
             Settings.EnableGlassWindow = glassWindow.IsChecked == true;
             if (int.TryParse(undockingDelay.Text, out delay) && delay >= 0)

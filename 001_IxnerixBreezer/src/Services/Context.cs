@@ -520,7 +520,7 @@ namespace Ixnerix.Breezer.Services {
 		private string currentFilePath;
 		private string currentFolderPath;
 
-		public bool CanGoBack { get { return navigationHistory.Count > 0; } }
+		public bool CanGoBack { get { return navigationHistory.Count > 1; } }
 
 		public Stack<Folder> NavigationHistory { get { return navigationHistory; } }
 		public string CurrentFolderPath {
@@ -640,9 +640,12 @@ namespace Ixnerix.Breezer.Services {
 		/// <summary> Navigate backward if possible.
 		/// </summary>
 		public void GoBack() {
-			// Pop throws when the history is empty, so callers must check CanGoBack first.
-			poppedFolderFromHistory = navigationHistory.Pop();
+			// The folder on top of the history is the one shown, so the one under it is shown again.
+			// Peek throws when no folder is left under it, so callers must check CanGoBack first.
+			navigationHistory.Pop();
+			poppedFolderFromHistory = navigationHistory.Peek();
 			CurrentFolder = poppedFolderFromHistory;
+			poppedFolderFromHistory = null;
 		}
 
 		/// <summary> Loads the files from the folder context.CurrentFolderPath into the CurrentFileView list
@@ -798,7 +801,9 @@ namespace Ixnerix.Breezer.Services {
 				yield return file;
 			}
 			foreach (string file in Directory.GetFiles(path, "*.aif")) {
-				yield return file;
+				// On Windows "*.aif" also matches the .aiff files, which the next pattern lists.
+				if (Path.GetExtension(file).ToLower() == ".aif")
+					yield return file;
 			}
 			foreach (string file in Directory.GetFiles(path, "*.aiff")) {
 				yield return file;
@@ -1126,13 +1131,16 @@ namespace Ixnerix.Breezer.Services {
 				while (currentFileIndex < batchPlayerFileList.Count) {
 					FileSystemItem item = batchPlayerFileList[currentFileIndex];
 					if (item is MediaFile) {
+						bool playing = false;
 						this.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate {
 							CurrentFile = item as MediaFile;
 							Workspace.Player.Play(true);
+							playing = Workspace.Player.IsPlaying;
 						}));
 						// Reset only after Play has been called on the UI thread, so the wait
-						// below is for the stop of this file.
-						batchPlayerCanMove = false;
+						// below is for the stop of this file; a file that could not be loaded does
+						// not play, and the batch goes on to the next one.
+						batchPlayerCanMove = !playing;
 						// Waits in 50 ms steps until Player_PlaybackStopped sets the flag.
 						// Clearing IsBatchPlayerRunning ends the wait and the whole batch.
 						while (!batchPlayerCanMove) {
