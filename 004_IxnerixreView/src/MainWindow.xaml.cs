@@ -146,8 +146,9 @@ namespace Ixnerix.reView
 				throw new ApplicationException("License error", ex);
             }
 
-			// se non siamo in trial non faccio niente
-			if (SharedFunctions.GetLicenseStatus() != (int)LicenseStatus.Trial)
+			// An expired trial, a licence that is not genuine or an ended beta shuts down: nothing more is done.
+			if (SharedFunctions.GetLicenseStatus() == (int)LicenseStatus.Expired || SharedFunctions.GetLicenseStatus() == (int)LicenseStatus.NotGenuine
+				|| SharedFunctions.GetLicenseStatus() == (int)LicenseStatus.BetaExpired)
 				return;
 
 			#region (Cracks Check) Aggiorno un contatore nel caso l'installazione in trial sia cracked
@@ -257,6 +258,8 @@ namespace Ixnerix.reView
             SizeChanged += MainWindow_SizeChanged;
             attachmentsList.MouseUp += attachmentsList_MouseUp;
             PreviewDragEnter += MainWindow_PreviewDragEnter;
+            // The read-only text view refuses drops on DragOver, so the window answers it too.
+            PreviewDragOver += MainWindow_PreviewDragEnter;
             PreviewDrop += MainWindow_PreviewDrop;
 
             attachmentsList.PreviewMouseDown += new MouseButtonEventHandler(AttachmentsList_PreviewMouseDown);
