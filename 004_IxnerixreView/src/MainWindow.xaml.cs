@@ -223,14 +223,14 @@ namespace Ixnerix.reView
 					string regpathroot = @".msg";  // Base Reg Path
 					bool regcheck = false;
 					try {
-						RegistryKey k = CR.OpenSubKey(regpathroot);
 						// Any existing .msg key counts as associated, whatever it points to. A
 						// registry read error also counts as associated, so the prompt appears
 						// only when the key is missing.
-						if (k == null)	// it doesn't really exist.
-							regcheck = false;
-						else
-							regcheck = true;
+						using (RegistryKey k = CR.OpenSubKey(regpathroot))
+							if (k == null)	// it doesn't really exist.
+								regcheck = false;
+							else
+								regcheck = true;
 					}
 					catch (Exception) {
 						regcheck = true;
@@ -483,7 +483,8 @@ namespace Ixnerix.reView
 
 		private void SaveAttachmentCommandHandler(object sender, ExecutedRoutedEventArgs e)
 		{
-			string filename = string.Empty;
+			// Until the save returns the name written, the message names the attachment.
+			string filename = SelectedAttachment.Filename;
 
 			try
 			{
@@ -654,7 +655,7 @@ namespace Ixnerix.reView
 					MessageBox.Show(
 						String.Format("The file '{0}' can not be found.", filename),
 						Settings.ProductName,
-						MessageBoxButton.YesNoCancel,
+						MessageBoxButton.OK,
 						MessageBoxImage.Warning);
 			}
 			catch (Exception e) {
@@ -681,6 +682,7 @@ namespace Ixnerix.reView
 
 				float dpiX = g.DpiX;
 				float dpiY = g.DpiY;
+				g.Dispose();
 
 				NonClientRegionAPI.MARGINS margins = new NonClientRegionAPI.MARGINS();
 				// Margins are in device pixels, so the 96-dpi value is scaled. At 144 dpi, 5 * 1.5
@@ -689,8 +691,8 @@ namespace Ixnerix.reView
 				margins.cxRightWidth = System.Convert.ToInt32(5 * (dpiX / 96));
 				// The header and attachment heights are measured after layout, so this runs again
 				// on every size change.
-				margins.cyTopHeight = System.Convert.ToInt32((int)(header.ActualHeight + 5) * (dpiX / 96));
-				margins.cyBottomHeight = System.Convert.ToInt32((int)(attachments.ActualHeight + 4) * (dpiX / 96));
+				margins.cyTopHeight = System.Convert.ToInt32((int)(header.ActualHeight + 5) * (dpiY / 96));
+				margins.cyBottomHeight = System.Convert.ToInt32((int)(attachments.ActualHeight + 4) * (dpiY / 96));
 
 				int result = NonClientRegionAPI.DwmExtendFrameIntoClientArea(MainWindowSource.Handle, ref margins);
 			}
@@ -856,7 +858,17 @@ namespace Ixnerix.reView
             // cannot start a second drag, because line 390 checks it.
             isDragging = true;
 
-            System.IO.File.WriteAllBytes(targetFilename, SelectedAttachment.Data);
+            try
+            {
+                System.IO.File.WriteAllBytes(targetFilename, SelectedAttachment.Data);
+            }
+            catch (Exception ex)
+            {
+                // Nothing is dragged: the flag drops, so a later drag can start.
+                isDragging = false;
+                SharedFunctions.ShowErrorMessage("Can not drag the attachment. " + ex.Message, string.Empty);
+                return;
+            }
 
             // 2. prepara il DataOject
             string[] filenames = new string[1];
