@@ -352,11 +352,9 @@ namespace Ixnerix.Breezer
 
         private void undockingTimer_Tick(object sender, EventArgs e)
         {
-            // Spins until Activate succeeds. Activate is retried with no pause and no limit, so
-            // this tick blocks the UI thread for as long as activation keeps failing.
-            do
-            {
-            } while (!Activate());
+            // One try a tick: while activation is refused the timer keeps running, so the next tick
+            // tries again, until Activated or MouseLeave stops it.
+            Activate();
         }
 
         /// <summary>

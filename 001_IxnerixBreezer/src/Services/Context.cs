@@ -120,6 +120,8 @@ namespace Ixnerix.Breezer.Services {
 				delay++;
 			}
 			searchInProgress = true;
+			// A cancel that came when no search ran, or as the last one ended, is not for this one.
+			cancelSearch = false;
 			try {
 				foreach (var item in Search(root, searchPattern)) {
 					MediaFile node = null;
@@ -355,8 +357,9 @@ namespace Ixnerix.Breezer.Services {
 				}));
 				throw;
 			} finally {
-				RemoveCancel(parentFolder);
+				// Removed on the UI thread after the queued loading, so CancelLoad still reaches it.
 				this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(delegate {
+					RemoveCancel(parentFolder);
 					parentFolder.IsLoading = false;
 				}));
 			}
@@ -437,12 +440,15 @@ namespace Ixnerix.Breezer.Services {
 
 			var child = new Folder(strName);
 			// The container for the child exists only after the generator finishes. So the expand
-			// handler and the sync selection are attached in the StatusChanged callback.
-			parentTreeViewItem.ItemContainerGenerator.StatusChanged += (sender, e) => {
+			// handler and the sync selection are attached in the StatusChanged callback, which
+			// then removes itself, so they are attached once.
+			EventHandler statusChanged = null;
+			statusChanged = (sender, e) => {
 				if (parentTreeViewItem.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated) {
 					TreeViewItem _treeViewItem = this.FindTreeViewItem(targetView, child);
 					child.ParentFolder = parent;
 					if (_treeViewItem == null) { return; }
+					parentTreeViewItem.ItemContainerGenerator.StatusChanged -= statusChanged;
 					_treeViewItem.Expanded += new System.Windows.RoutedEventHandler(OnFolder_Expanded);
 
 					if ((syncPath != null) && (syncPath.StartsWith(child.Path))) {
@@ -458,6 +464,7 @@ namespace Ixnerix.Breezer.Services {
 					}
 				}
 			};
+			parentTreeViewItem.ItemContainerGenerator.StatusChanged += statusChanged;
 
 			try {
 				parentTreeViewItem.Items.Add(child);
@@ -701,10 +708,15 @@ namespace Ixnerix.Breezer.Services {
 			int delay = 0;
 			// Scans run one at a time. A new scan polls every 100 ms until the running one clears
 			// inScan in its finally block, where autoEvent.Set also cuts the wait short.
-			while (inScan) // wait for any scan to finish
-			{
-				autoEvent.WaitOne(100);
-				delay++;
+			// The wait and the taking of the scan are one step under the lock, so two waiting scans
+			// can not both start.
+			lock (autoEvent) {
+				while (inScan) // wait for any scan to finish
+				{
+					autoEvent.WaitOne(100);
+					delay++;
+				}
+				inScan = true;
 			}
 
 			// clear the view on UI thread
@@ -715,7 +727,6 @@ namespace Ixnerix.Breezer.Services {
 				}
 			}));
 
-			inScan = true;
 			Workspace.ShowStatusMessage("Reading '" + SharedFunctions.TruncatePath(parent.Path, 20) + "'");
 
 			// A root such as "C:\" has no parent directory, so it gets no "go to parent" entry.
@@ -745,6 +756,7 @@ namespace Ixnerix.Breezer.Services {
 				}
 
 				// scan all media files
+				int count = 0;
 				foreach (string media in getFilesDelegate(parent.Path)) {
 					// break if canceled
 					if (cancelAnyFolderScan) { break; }
@@ -753,18 +765,18 @@ namespace Ixnerix.Breezer.Services {
 					MediaFile node = null;
 					this.Dispatcher.Invoke(new Action(delegate { node = new MediaFile(parent.Path, Path.GetFileName(media)); }));
 					ScanFile(ref node);
-					// Items are added with BeginInvoke, so they may still be queued when
-					// list.Count is read below. The count shown can be lower than the final number
-					// of items.
+					// Counted here: the list also holds the folders, and items added with
+					// BeginInvoke may still be queued.
 					dispatcher.BeginInvoke(DispatcherPriority.Normal, addItemToCollectionDelegate, list, new object[] { node });
+					count++;
 				}
 
-				if (list.Count == 0) {
+				if (count == 0) {
 					Workspace.ShowStatusMessage("No audio found");
-				} else if (list.Count == 1) {
+				} else if (count == 1) {
 					Workspace.ShowStatusMessage("Found one file");
 				} else {
-					Workspace.ShowStatusMessage("Found " + list.Count + " files");
+					Workspace.ShowStatusMessage("Found " + count + " files");
 				}
 			} catch (DirectoryNotFoundException) {
 				// ignore if a folder is not found
@@ -833,17 +845,17 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 		private void SetFolderScanState(Folder folder, bool state) {
-			foldersInScan[folder] = state;
+			lock (foldersInScan) { foldersInScan[folder] = state; }
 		}
 
 		private bool GetFolderScanState(Folder folder) {
 			bool state = false;
-			foldersInScan.TryGetValue(folder, out state);
+			lock (foldersInScan) { foldersInScan.TryGetValue(folder, out state); }
 			return state;
 		}
 
 		private void RemoveFolderScanState(Folder folder) {
-			foldersInScan.Remove(folder);
+			lock (foldersInScan) { foldersInScan.Remove(folder); }
 		}
 
 		/// <param name="folder"></param>
@@ -1100,14 +1112,19 @@ namespace Ixnerix.Breezer.Services {
 		public event EventHandler BatchPlayerStarted;
 
 		public void StartBatchPlayOnCurrentView() {
-			// Only one batch thread exists because the field is static. A running one is aborted,
-			// and the join waits at most 5 seconds before a new thread starts.
-			if (batchPlayerThread != null && batchPlayerThread.IsAlive) { batchPlayerThread.Abort(); batchPlayerThread.Join(5000); }
+			// Only one batch thread exists because the field is static. A running one is aborted;
+			// its cleanup runs on the UI thread, so the new thread, not the UI, waits for it (at most
+			// 5 seconds) before it plays.
+			Thread previousThread = batchPlayerThread;
+			if (previousThread != null && previousThread.IsAlive) { previousThread.Abort(); }
 
 			EventHandler handler = BatchPlayerStarted;
 			if (handler != null) { handler(this, EventArgs.Empty); }
 
-			batchPlayerThread = new Thread(PlayAllThread);
+			batchPlayerThread = new Thread(delegate () {
+				if (previousThread != null) { previousThread.Join(5000); }
+				PlayAllThread();
+			});
 			// The list is captured when the batch starts, so MoveNext and MovePrevinous work
 			// against this snapshot reference, not a later view.
 			batchPlayerFileList = CurrentFileView;
