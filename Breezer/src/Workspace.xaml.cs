@@ -601,14 +601,12 @@ namespace Ixnerix.Breezer
 
         private void ShowOptionsDialogCommand_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            Options frm = new Options();
-            frm.ShowDialog();
+            new Options().ShowDialog();
         }
 
         private void ShowAboutBoxCommand_Executed(object sender, System.Windows.Input.ExecutedRoutedEventArgs e)
         {
-            About frm = new About();
-            frm.ShowDialog();
+            new About().ShowDialog();
         }
 
         /// <summary>

@@ -111,13 +111,11 @@ namespace Ixnerix.Breezer.Services {
 		/// <param name="addItemToFileCollectionDelegate"></param>
 		/// <param name="list"></param>
 		private void RunSearchAsync(string root, string searchPattern, AddFileToViewDelegate addItemToFileCollectionDelegate, ObservableCollection<FileSystemItem> list) {
-			int delay = 0;
 			// Searches run one at a time. This polls every 100 ms until the previous search clears
 			// searchInProgress.
 			while (searchInProgress) // wait for any search to finish
 			{
 				autoSearchEvent.WaitOne(100);
-				delay++;
 			}
 			searchInProgress = true;
 			// A cancel that came when no search ran, or as the last one ended, is not for this one.
@@ -204,17 +202,16 @@ namespace Ixnerix.Breezer.Services {
 
 		#region Treeview
 
-		private delegate void AddSubFolderDelegate(Folder tviParent, string strPath, TreeView targetView);
-		private delegate void FolderLoaderDelegate(Folder tviLoad, GetSubFoldersDelegate actGetItems, AddSubFolderDelegate actAddSubItem, TreeView targetView);
+		private delegate void AddSubFolderDelegate(Folder parentFolder, string strPath, TreeView targetView);
+		private delegate void FolderLoaderDelegate(Folder folder, GetSubFoldersDelegate actGetItems, AddSubFolderDelegate actAddSubItem, TreeView targetView);
 		private delegate IEnumerable<string> GetSubFoldersDelegate(string strParent);
 
 		/// <summary> Will be called anytime the list of drives must be refreshed (i.e. on start).
 		/// </summary>
 		/// <param name="parentFolder"></param> <param name="targetTreeView"></param>
 		public void RunSystemDrivesRetrieval(Folder parentFolder, TreeView targetTreeView) {
-			// Despite the name, this check is true only for a non-null folder that is not loaded
-			// yet, so only those get loaded.
-			if (!IsFolderLoaded(parentFolder)) { return; }
+			// Only a folder that is not loaded yet gets loaded; a null folder is skipped.
+			if (!IsFolderNotLoaded(parentFolder)) { return; }
 			StartItemLoading(parentFolder, new GetSubFoldersDelegate(GetSystemDrives), new AddSubFolderDelegate(AddDriveItem), targetTreeView);
 		}
 
@@ -223,7 +220,7 @@ namespace Ixnerix.Breezer.Services {
 		/// </summary>
 		/// <param name="parentFolder"></param> <param name="targetView"></param>
 		public void RunPinnedFoldersRetrieval(Folder parentFolder, TreeView targetView) {
-			if (!IsFolderLoaded(parentFolder)) { return; }
+			if (!IsFolderNotLoaded(parentFolder)) { return; }
 			StartItemLoading(parentFolder, new GetSubFoldersDelegate(GetPinnedFolders), new AddSubFolderDelegate(AddFolderItem), targetView);
 		}
 
@@ -271,7 +268,7 @@ namespace Ixnerix.Breezer.Services {
 		private void OnFolder_Expanded(object sender, RoutedEventArgs e) {
 			TreeViewItem tvi = e.OriginalSource as TreeViewItem;
 			Folder folder = tvi.Header as Folder;
-			if (IsFolderLoaded(folder)) {
+			if (IsFolderNotLoaded(folder)) {
 				e.Handled = true;
 				try {
 					StartItemLoading(folder, new GetSubFoldersDelegate(GetFolders), new AddSubFolderDelegate(AddFolderItem), FindTreeView(tvi));
@@ -281,7 +278,7 @@ namespace Ixnerix.Breezer.Services {
 			}
 		}
 
-		private bool IsFolderLoaded(Folder folder) {
+		private bool IsFolderNotLoaded(Folder folder) {
 			return folder != null && !folder.IsLoaded;
 		}
 
@@ -366,36 +363,36 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 		/// <summary>  </summary>
-		/// <param name="tviSender"></param> <param name="bState"></param>
-		private void SetCancelStateForFolder(Folder tviSender, bool bState) {
+		/// <param name="folder"></param> <param name="bState"></param>
+		private void SetCancelStateForFolder(Folder folder, bool bState) {
 			lock (foldersInOpeningState) {
-				foldersInOpeningState[tviSender] = bState;
+				foldersInOpeningState[folder] = bState;
 			}
 		}
 
 		/// <summary>  </summary>
-		/// <param name="tviSender"></param>
+		/// <param name="folder"></param>
 		/// <returns></returns>
-		private bool GetCancelStateForFolder(Folder tviSender) {
+		private bool GetCancelStateForFolder(Folder folder) {
 			lock (foldersInOpeningState) {
 				bool bCancel = false;
-				foldersInOpeningState.TryGetValue(tviSender, out bCancel);
+				foldersInOpeningState.TryGetValue(folder, out bCancel);
 
 				return bCancel;
 			}
 		}
 
 		/// <summary>  </summary>
-		/// <param name="tviSender"></param>
-		private void RemoveCancel(Folder tviSender) {
-			lock (foldersInOpeningState) { foldersInOpeningState.Remove(tviSender); }
+		/// <param name="folder"></param>
+		private void RemoveCancel(Folder folder) {
+			lock (foldersInOpeningState) { foldersInOpeningState.Remove(folder); }
 		}
 
 		/// <summary> Removes the 'dummy' subitem.
 		/// </summary>
-		/// <param name="tviIn"></param> <param name="bClear"></param>
-		private void ResetTreeItem(Folder tviIn, bool bClear) {
-			tviIn.IsLoaded = false;
+		/// <param name="folder"></param> <param name="bClear"></param>
+		private void ResetTreeItem(Folder folder, bool bClear) {
+			folder.IsLoaded = false;
 		}
 
 		#region get methods
@@ -434,11 +431,11 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 		/// <summary>  </summary>
-		/// <param name="parent"></param><param name="strName"></param><param name="targetView"></param>
-		private void IntAddItem(Folder parent, string strName, TreeView targetView) {
+		/// <param name="parent"></param><param name="path"></param><param name="targetView"></param>
+		private void IntAddItem(Folder parent, string path, TreeView targetView) {
 			TreeViewItem parentTreeViewItem = FindTreeViewItem(targetView, parent);
 
-			var child = new Folder(strName);
+			var child = new Folder(path);
 			// The container for the child exists only after the generator finishes. So the expand
 			// handler and the sync selection are attached in the StatusChanged callback, which
 			// then removes itself, so they are attached once.
@@ -457,7 +454,7 @@ namespace Ixnerix.Breezer.Services {
 
 					// Selecting the exact sync path clears syncPath, so the tree stops
 					// auto-expanding toward it.
-					if (syncPath == strName) {
+					if (syncPath == path) {
 						_treeViewItem.IsSelected = true;
 						_treeViewItem.Focus();
 						syncPath = string.Empty;
@@ -705,7 +702,6 @@ namespace Ixnerix.Breezer.Services {
 		/// <summary>  </summary>
 		/// <param name="parent"></param><param name="getFoldersInFolderDelegate"></param><param name="getFilesDelegate"></param><param name="addItemToCollectionDelegate"></param><param name="list"></param>
 		private void RunFolderScanAsync(Folder parent, GetFoldersInFolderDelegate getFoldersInFolderDelegate, GetFilesInFolderDelegate getFilesDelegate, AddFileToViewDelegate addItemToCollectionDelegate, ObservableCollection<FileSystemItem> list) {
-			int delay = 0;
 			// Scans run one at a time. A new scan polls every 100 ms until the running one clears
 			// inScan in its finally block, where autoEvent.Set also cuts the wait short.
 			// The wait and the taking of the scan are one step under the lock, so two waiting scans
@@ -714,7 +710,6 @@ namespace Ixnerix.Breezer.Services {
 				while (inScan) // wait for any scan to finish
 				{
 					autoEvent.WaitOne(100);
-					delay++;
 				}
 				inScan = true;
 			}
@@ -1105,10 +1100,10 @@ namespace Ixnerix.Breezer.Services {
 		}
 
 
-		// Public event dec1aration
+		// Public event declaration
 		public event EventHandler BatchPlayerStopped;
 
-		// Public event dec1aration
+		// Public event declaration
 		public event EventHandler BatchPlayerStarted;
 
 		public void StartBatchPlayOnCurrentView() {
@@ -1245,8 +1240,8 @@ namespace Ixnerix.Breezer.Services {
 
 			if (parent.Items.Count > 0) {
 				foreach (object item in parent.Items) {
-					var child1 = parent.ItemContainerGenerator.ContainerFromItem(item) as ItemsControl;
-					TreeViewItem result = FindTreeViewItem(child1, child);
+					var childContainer = parent.ItemContainerGenerator.ContainerFromItem(item) as ItemsControl;
+					TreeViewItem result = FindTreeViewItem(childContainer, child);
 					if (result != null) {
 						return result;
 					}
