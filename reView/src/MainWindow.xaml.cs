@@ -422,8 +422,7 @@ namespace Ixnerix.reView
 		{
 			if (Settings.Beta && Settings.ShowCallToActionWindow)
 			{
-				CallToAction cta = new CallToAction();
-				cta.ShowDialog();
+				new CallToAction().ShowDialog();
 			}
 
 			// This is cleared again on close, so a first run that skipped Loaded is still not
@@ -694,7 +693,7 @@ namespace Ixnerix.reView
 				margins.cyTopHeight = System.Convert.ToInt32((int)(header.ActualHeight + 5) * (dpiY / 96));
 				margins.cyBottomHeight = System.Convert.ToInt32((int)(attachments.ActualHeight + 4) * (dpiY / 96));
 
-				int result = NonClientRegionAPI.DwmExtendFrameIntoClientArea(MainWindowSource.Handle, ref margins);
+				NonClientRegionAPI.DwmExtendFrameIntoClientArea(MainWindowSource.Handle, ref margins);
 			}
 			catch (DllNotFoundException)
 			{
@@ -752,13 +751,13 @@ namespace Ixnerix.reView
 
         private void CopyAllAddresses_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            string s = Message.SenderMailAddress + "; ";
+            string addresses = Message.SenderMailAddress + "; ";
 
             foreach (OutlookStorage.Recipient rcpt in Message.Recipients)
             {
-                s += rcpt.Email + "; ";
+                addresses += rcpt.Email + "; ";
             }
-            System.Windows.Clipboard.SetText(s);
+            System.Windows.Clipboard.SetText(addresses);
         }
 
         private void Properties_Executed(object sender, ExecutedRoutedEventArgs e)
@@ -825,8 +824,7 @@ namespace Ixnerix.reView
 		
 		private void Help_Executed(object sender, ExecutedRoutedEventArgs e)
 		{
-			About a = new About();
-			a.ShowDialog();
+			new About().ShowDialog();
 		}
 
 
@@ -855,7 +853,7 @@ namespace Ixnerix.reView
                 return;
 
             // This is set before the modal DoDragDrop loop. While it is true, a right-button move
-            // cannot start a second drag, because line 390 checks it.
+            // cannot start a second drag, because AttachmentsList_PreviewMouseMove checks it.
             isDragging = true;
 
             try
