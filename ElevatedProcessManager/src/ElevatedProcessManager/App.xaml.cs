@@ -40,7 +40,7 @@ namespace Ixnerix.reView.ElevatedProcessManager
                 string _registerKey = ".msg";
                 // Element 0 is this helper's own path; reView.exe and Mail.ico are expected in the
                 // same directory.
-                string _appDir = System.Environment.GetCommandLineArgs()[0];
+                string _appPath = System.Environment.GetCommandLineArgs()[0];
 
                 // The default value names the file type; writing to ClassesRoot needs
                 // administrator rights, otherwise an exception leads to the error box.
@@ -51,11 +51,11 @@ namespace Ixnerix.reView.ElevatedProcessManager
                 _key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(_registerKey + @"\Shell\Open\command");
                 // The executable path is quoted so spaces survive, and "%L" passes the clicked
                 // file's long path as one argument.
-                _key.SetValue("", "\"" + Path.Combine(Path.GetDirectoryName(_appDir), @"reView.exe") + "\" \"%L\"");
+                _key.SetValue("", "\"" + Path.Combine(Path.GetDirectoryName(_appPath), @"reView.exe") + "\" \"%L\"");
                 _key.Close();
 
                 _key = Microsoft.Win32.Registry.ClassesRoot.CreateSubKey(_registerKey + @"\DefaultIcon");
-                _key.SetValue("", Path.Combine(Path.GetDirectoryName(_appDir), @"Mail.ico"));
+                _key.SetValue("", Path.Combine(Path.GetDirectoryName(_appPath), @"Mail.ico"));
                 _key.Close();
 
                 MessageBox.Show("File association done.", "Ixnerix reView", MessageBoxButton.OK, MessageBoxImage.Information);
